@@ -101,6 +101,32 @@ namespace OBDELIA.Web.UI.WebControls.Tests
         }
 
         [Fact]
+        public async Task TypedPageNumberShowsThatPageWithTheNumbersCentred()
+        {
+            var b = new Browser(_site);
+            await b.Get("/");
+            string html = await b.Post("GridTable1$panelB_tbNum=7", "GridTable1$panelB_img.x=5", "GridTable1$panelB_img.y=5");
+
+            Assert.Equal(Range(61, 70), b.Rows());
+            Assert.Contains("id=\"GridTable1_panelBL7\" class=\"page-active\"", html);
+            Assert.Equal(Range(3, 12), b.PageLinks());
+            Assert.Contains("onclick=\"return CheckPageNum(this,&#39;14&#39;);\"", html);
+        }
+
+        [Fact]
+        public async Task BothScriptsAreIncludedOnceAndServed()
+        {
+            var b = new Browser(_site);
+            var sources = Regex.Matches(await b.Get("/"), "<script src=\"(/WebResource.axd[^\"]*)\"")
+                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+
+            Assert.Equal(2, sources.Length);
+            string[] scripts = await Task.WhenAll(sources.Select(b.Get));
+            Assert.Contains(scripts, s => s.Contains("AjaxPro"));
+            Assert.Contains(scripts, s => s.Contains("function CheckPageNum(button, pageCount)"));
+        }
+
+        [Fact]
         public async Task ObjectDataSourceRowsArePagedThroughItsSessionParameter()
         {
             var b = new Browser(_site);
