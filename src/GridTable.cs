@@ -26,7 +26,7 @@ namespace OBDELIA.Web.UI.WebControls
         public void InstantiateIn(Control container)
         {
             LiteralControl l = new LiteralControl();
-            l.Text = "<div>class_test</div>";
+            l.Text = this._html;
             container.Controls.Add(l);
         }
     }

@@ -127,6 +127,15 @@ namespace OBDELIA.Web.UI.WebControls.Tests
         }
 
         [Fact]
+        public async Task EmptyResultShowsTheColumnTemplateAndNoPager()
+        {
+            string html = await new Browser(_site).Get("/Empty.aspx");
+
+            Assert.Contains("<div class=''><span>0 rows</span></div><b>nothing here</b>", html);
+            Assert.DoesNotContain("GridTable1_panelB", html);
+        }
+
+        [Fact]
         public async Task ObjectDataSourceRowsArePagedThroughItsSessionParameter()
         {
             var b = new Browser(_site);
