@@ -421,6 +421,12 @@ namespace OBDELIA.Web.UI.WebControls
 
         protected override void CreateChildControls()
         {
+            // On a postback that does not rebind, the items are recreated from view state; when
+            // DataBind calls this the bound items already stand.
+            if (!ChildControlsCreated)
+            {
+                base.CreateChildControls();
+            }
             if (_allowPaging)
             {
                 CreatePagination();

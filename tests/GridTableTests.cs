@@ -84,6 +84,11 @@ namespace OBDELIA.Web.UI.WebControls.Tests
             Assert.Contains("id=\"GridTable1_panelBL2\" class=\"page-active\"", html);
             Assert.Contains("GridTable1_panelBP\"", html);
 
+            // A postback that the page does not rebind keeps the rows and the pager.
+            html = await b.Post();
+            Assert.Equal(Range(11, 20), b.Rows());
+            Assert.Contains("id=\"GridTable1_panelBL2\" class=\"page-active\"", html);
+
             await b.Get("/");
             Assert.Equal(Range(11, 20), b.Rows());
         }
