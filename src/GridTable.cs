@@ -33,7 +33,7 @@ namespace OBDELIA.Web.UI.WebControls
 
 
     /// <summary>
-    /// #GridTable:class
+    /// 分页显示数据的列表控件
     /// </summary>
     [
     ToolboxData("<{0}:GridTable runat='server' ID='GridTable1' onobjectdatasourcebind='GridTable_ObjectDataSourceBind'></{0}:GridTable>")    
