@@ -223,8 +223,7 @@ namespace OBDELIA.Web.UI.WebControls
             {
                 // Counts are divided as doubles and rounded up so a partial last page still
                 // counts: 25 rows at PageSize 10 gives 2.5, so 3 pages; 0 rows gives 0 pages.
-                double pageCount = (double)this.DataSourceCount / (double)this.PageSize;
-                return (int)System.Math.Ceiling(pageCount);
+                return (int)Math.Ceiling((double)this.DataSourceCount / this.PageSize);
             }
         }
 
@@ -574,7 +573,7 @@ namespace OBDELIA.Web.UI.WebControls
             lbt = new LinkButton();
             lbt.Text = "|<";
             lbt.ID = string.Format("{0}F", tp.ID);
-            lbt.CommandArgument = (1).ToString();
+            lbt.CommandArgument = "1";
             lbt.CommandName = "exact";
             lbt.Command += new CommandEventHandler(lbt_Command);
             tp.Controls.Add(lbt);
