@@ -440,8 +440,8 @@ namespace OBDELIA.Web.UI.WebControls
             this.CurrentPageIndex = 10;
             this.DataBind();
             StringBuilder builder = new StringBuilder();
-            StringWriter writer1 = new StringWriter(builder);
-            HtmlTextWriter writer = new HtmlTextWriter(writer1);
+            StringWriter stringWriter = new StringWriter(builder);
+            HtmlTextWriter writer = new HtmlTextWriter(stringWriter);
             foreach (Control item in this.Controls)
             {
                 item.RenderControl(writer);
